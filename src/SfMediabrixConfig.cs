@@ -62,6 +62,7 @@ public class SfMediabrixConfig : MonoBehaviour, MediaBrixAdEvents
 		// Copies the inspector value into a static so integrations without a reference to this
 		// component can read the expiry time.
 		_adExpireTime = adExpireTime;
+		_mbRewardAmt = mbRewardAmt;
 		
 		Debug.Log("Sparrow: Mediabrix: Initializing Mediabrix Plugin ...");
 		// Initialize comes before the integrations are created. None of them can cache until

@@ -27,7 +27,7 @@ public class SfUnibillConfig : MonoBehaviour
 		_sparrow = Sparrow.GetInstance();
 		
 		string billingPlatform;
-		if(_sparrow.androidStore == Sparrow.AndroidStore.GOOGLE_PLAY)
+		if(_sparrow.androidStore == Sparrow.AndroidStore.GooglePlay)
 		{
 			billingPlatform = "GooglePlay";
 		}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Sparrow;
+using static Sparrow;
 
 
 namespace SparrowConfig

@@ -1,0 +1,6 @@
+public enum enSfBillerResult
+{
+	SUCCESS,
+	SUCCESS_WITH_ERRORS,
+	CRITICAL_ERROR
+}
