@@ -10,26 +10,26 @@ public abstract class SfLibBillerIntegration
 	public abstract bool DoRestoreTransactions();
 
 	protected void OnBillerReady(enSfBillerResult result) {
-		SfLibBillerManager.FireBillerReady(result);
+		if(SfLibBillerManager.onBillerReady != null) SfLibBillerManager.onBillerReady(result);
 	}
 
 	protected void OnPurchaseComplete(string id, string receipt) {
-		SfLibBillerManager.FirePurchaseComplete(id, receipt);
+		if(SfLibBillerManager.onPurchaseComplete != null) SfLibBillerManager.onPurchaseComplete(id, receipt);
 	}
 
 	protected void OnPurchaseFailed(string id) {
-		SfLibBillerManager.FirePurchaseFailed(id);
+		if(SfLibBillerManager.onPurchaseFailed != null) SfLibBillerManager.onPurchaseFailed(id);
 	}
 
 	protected void OnPurchaseCancelled(string id) {
-		SfLibBillerManager.FirePurchaseCancelled(id);
+		if(SfLibBillerManager.onPurchaseCancelled != null) SfLibBillerManager.onPurchaseCancelled(id);
 	}
 
 	protected void OnPurchaseRefunded(string id) {
-		SfLibBillerManager.FirePurchaseRefunded(id);
+		if(SfLibBillerManager.onPurchaseRefunded != null) SfLibBillerManager.onPurchaseRefunded(id);
 	}
 
 	protected void OnTransactionsRestored(bool success) {
-		SfLibBillerManager.FireTransactionsRestored(success);
+		if(SfLibBillerManager.onTransactionsRestored != null) SfLibBillerManager.onTransactionsRestored(success);
 	}
 }
