@@ -88,7 +88,8 @@ public static class Program
 		Engine.Step();
 	}
 
-	/// <summary>Where a touch lands on the object: its GUITexture's rect, or its position through the camera that sees it.</summary>
+	/// <summary>Where a touch lands on the object: inside its GUITexture's rect near the top left corner (clear of the menus'
+	/// buttons), or at its position through the camera that sees it.</summary>
 	public static Vector2? ScreenPoint(string name)
 	{
 		GameObject go = GameObject.Find(name);
@@ -97,7 +98,7 @@ public static class Program
 		if (gt != null)
 		{
 			Rect r = gt.pixelInset;
-			return new Vector2(go.transform.position.x * Screen.width + r.x + r.width / 2, go.transform.position.y * Screen.height + r.y + r.height / 2);
+			return new Vector2(go.transform.position.x * Screen.width + r.x + r.width / 10, go.transform.position.y * Screen.height + r.y + r.height * 0.9f);
 		}
 		Camera camera = go.transform.root.GetComponent<Camera>();
 		foreach (Camera c in Engine.Live<Camera>())

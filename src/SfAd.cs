@@ -24,6 +24,7 @@ public class SfAd : MonoBehaviour
 
 	List<SfLibAdIntegration> _toCache = new List<SfLibAdIntegration>();
 	SfLibAdIntegration _asked;
+	SfLibAdIntegration _cached;
 
 	void Awake() {
 		SfLibAdPlacementManager.addPlacement(this);
@@ -33,6 +34,7 @@ public class SfAd : MonoBehaviour
 		Debug.Log("Sparrow: " + placement + ": ShowAd");
 		_toCache.Clear();
 		_asked = null;
+		_cached = null;
 
 		foreach (string name in integrations) {
 			SfLibAdIntegration integration = SfLibAdPlacementManager.getAdIntegration(name);
@@ -78,7 +80,17 @@ public class SfAd : MonoBehaviour
 		Debug.Log("Sparrow: " + placement + ": cached by " + integration.getName());
 		_asked = null;
 		_toCache.Clear();
-		show(integration);
+		_cached = integration;
+	}
+
+	// A cached ad shows on the next frame: the Mbrix integrations note their cache only after
+	// reporting it, so a show at once would leave them noted as cached.
+	void Update() {
+		if (_cached != null) {
+			SfLibAdIntegration integration = _cached;
+			_cached = null;
+			show(integration);
+		}
 	}
 
 	public void onCacheFailed(SfLibAdIntegration integration) {

@@ -50,7 +50,7 @@ public abstract class Harness : IDisposable
 			{
 				if (f.IsLiteral || f.IsInitOnly) continue;
 				object fresh = f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType)
-					: f.GetValue(null) != null && f.FieldType.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(f.FieldType) ? Activator.CreateInstance(f.FieldType) : null;
+					: f.GetValue(null) != null && f.FieldType.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) ? Activator.CreateInstance(f.FieldType) : null;
 				if (f.FieldType == typeof(string)) fresh = f.GetValue(null);
 				f.SetValue(null, fresh);
 			}
