@@ -175,16 +175,16 @@ public static class Levels
 		score.SetActive(false);
 
 		InstructionsMenu instructions = Add<InstructionsMenu>(Make("Instructions", gui, 0f, 0f, 11f));
-		Add<BoxCollider>(instructions.gameObject).size = new Vector3(20f, 12f, 1f);
+		// The whole screen is the start button: FadeOut switches its collider off with the run's start.
+		instructions.buttonStart = Add<Button>(instructions.gameObject);
+		instructions.GetComponent<BoxCollider>().size = new Vector3(20f, 12f, 1f);
 		instructions.background = Faded(Make("Panel", instructions.transform, 0f, 0f, 0.5f), 16f, 10f);
 		instructions.indicatorJump = Faded(Make("IndicatorJump", instructions.transform, 4f, 2.5f, 0f), 8f, 5f);
 		instructions.indicatorSlide = Faded(Make("IndicatorSlide", instructions.transform, 4f, -2.5f, 0f), 8f, 5f);
 		instructions.indicatorTransform = Faded(Make("IndicatorTransform", instructions.transform, -4f, 0f, 0f), 8f, 10f);
 		instructions.indicatorFire = Faded(Make("IndicatorFire", instructions.transform, -5f, 1f, 0f), 1f, 1f);
 		instructions.indicatorIce = Faded(Make("IndicatorIce", instructions.transform, -3f, 1f, 0f), 1f, 1f);
-		Faded(Text("HowTo", instructions.transform, 0f, 3.5f, "Top right jumps, bottom right slides, left half switches fire and ice").gameObject, 0f, 0f);
-		instructions.buttonStart = MakeButton("Play", instructions.transform, 0f, -1f);
-		Faded(instructions.buttonStart.gameObject, 0f, 0f);
+		Faded(Text("HowTo", instructions.transform, 0f, 3.5f, "Top right jumps, bottom right slides, left half switches fire and ice. Tap to start").gameObject, 0f, 0f);
 
 		GameObject hud = Make("Hud", gui, 0f, 0f, 11f);
 		Add<Hud>(hud).textScore = Text("Score", hud.transform, -6f, 4f, "0");

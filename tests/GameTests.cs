@@ -41,7 +41,7 @@ public class GameTests : Harness
 		Engine.LoadLevel("game");
 		Trim(hazards, prefabNames);
 		Engine.Step();
-		Tap("Play");
+		Tap("Instructions");
 		Engine.Step();
 	}
 
@@ -53,13 +53,14 @@ public class GameTests : Harness
 
 	static void RunTo(float x) { Until(() => Runner.transform.position.x >= x); }
 
-	/// <summary>Leaves active only the children of that element on every platform past the first.</summary>
-	static void Only<T>(ElementalType type, System.Func<Platform, List<GameObject>> children) where T : Component
+	/// <summary>Leaves active only the children that keep says, on every platform past the first.</summary>
+	static void Only(System.Func<Platform, List<GameObject>> children, System.Func<GameObject, bool> keep)
 	{
 		foreach (Platform platform in Engine.Live<Platform>())
-			foreach (GameObject child in children(platform))
-				child.SetActive(platform.transform.position.x > 0 && (ElementalType)typeof(T).GetField("elementalType").GetValue(child.GetComponent<T>()) == type);
+			foreach (GameObject child in children(platform)) child.SetActive(platform.transform.position.x > 0 && keep(child));
 	}
+
+	static bool Fire(GameObject pickup) { return pickup.GetComponent<Pickup>().elementalType == ElementalType.Fire; }
 
 	static void Wall(float x, float y, float width, float height)
 	{
@@ -128,7 +129,7 @@ public class GameTests : Harness
 		Assert.False(Singleton<Hud>.Instance.gameObject.activeSelf || Singleton<ScoreManager>.Instance.gameObject.activeSelf);
 		Assert.Null(Runner);
 		foreach (Pickup pickup in Engine.Live<Pickup>()) pickup.gameObject.SetActive(false);
-		Tap("Play");
+		Tap("Instructions");
 		Assert.Equal(1, Singleton<ScoreManager>.Instance.Multiplier);
 		Assert.False(Singleton<InstructionsMenu>.Instance.GetComponent<BoxCollider>().enabled);
 		Assert.True(Singleton<Hud>.Instance.gameObject.activeSelf && Singleton<ScoreManager>.Instance.gameObject.activeSelf);
@@ -151,7 +152,7 @@ public class GameTests : Harness
 		Game.speedIncreaseInterval = 0.5f;
 		Game.speedIncrease = 2f;
 		Engine.Step();
-		Tap("Play");
+		Tap("Instructions");
 		Engine.Run(0.45f);
 		Assert.Equal(10f, Game.speed);
 		Engine.Run(0.1f);
@@ -290,7 +291,7 @@ public class GameTests : Harness
 	static Player RunAtHazards(ElementalType self, ElementalType hazard)
 	{
 		StartRun(true, "Flat");
-		Only<Hazard>(hazard, p => p.hazards);
+		Only(p => p.hazards, h => h.GetComponent<Hazard>().elementalType == hazard);
 		if (self == ElementalType.Ice) Key(KeyCode.LeftArrow, 0f);
 		Player player = Runner;
 		Until(() => player.IsDead || player.transform.position.x >= 20f);
@@ -321,7 +322,7 @@ public class GameTests : Harness
 	public void PickupOfTheOwnElementRaisesTheMultiplierOnceAndOneRunPastResetsIt()
 	{
 		StartRun(false, "Flat");
-		Only<Pickup>(ElementalType.Fire, p => p.pickups);
+		Only(p => p.pickups, Fire);
 		ScoreManager score = Singleton<ScoreManager>.Instance;
 		RunTo(10f);
 		Assert.Equal(2, score.Multiplier);
@@ -338,7 +339,7 @@ public class GameTests : Harness
 	public void ScoreGrowsWithTheDistanceTimesTheMultiplierOnTheHud()
 	{
 		StartRun(false, "Flat");
-		Only<Pickup>(ElementalType.Fire, p => p.pickups);
+		Only(p => p.pickups, Fire);
 		RunTo(7f);
 		Assert.InRange(int.Parse(Singleton<Hud>.Instance.textScore.text), 6, 7);
 		RunTo(10f);
@@ -410,7 +411,7 @@ public class GameTests : Harness
 		Trim(false, "Gap");
 		Listen();
 		Engine.Step();
-		Tap("Play");
+		Tap("Instructions");
 		RunTo(1f);
 		Engine.Step();
 		Assert.Equal("Falling", StateName);
@@ -428,7 +429,7 @@ public class GameTests : Harness
 		Tap("Retry");
 		Assert.Equal("game", Application.loadedLevelName);
 		Engine.Step();
-		Tap("Play");
+		Tap("Instructions");
 		Runner.Die(PlayerDeathCause.Fell);
 		Engine.Run(0.6f);
 		Tap("Menu");

@@ -125,7 +125,7 @@ public class GuiTests : Harness
 		Assert.Equal(0f, panel.color.a);
 		Engine.Run(0.4f);
 		Assert.Equal(1f, panel.color.a);
-		Tap("Play");
+		Tap("Instructions");
 		Engine.Run(0.4f);
 		Assert.Equal(0f, panel.color.a);
 		Assert.Empty(Engine.errors);
@@ -273,7 +273,7 @@ public class GuiTests : Harness
 		UnityEngine.Random.seed = 1;
 		Engine.LoadLevel("game");
 		Engine.Run(0.5f);
-		Tap("Play");
+		Tap("Instructions");
 		Engine.Run(0.2f);
 		Fsm.StateMachine machine = Singleton<GameManager>.Instance.Player.stateMachine;
 		Assert.Equal("Running", machine.CurrentState.ToString());

@@ -379,7 +379,7 @@ public class SparrowTests : Harness
 
 		Tap("Start");
 		Engine.Run(1.1f);
-		Tap("Play");
+		Tap("Instructions");
 		for (int i = 0; i < 120 && !AdRoot().activeSelf; i++) Engine.Run(0.5f);
 		Assert.Contains("&t=i&prio=f&p=gameover&bc=1&ic=3", Requests()[2]);
 		Assert.True(AdRoot().activeSelf);
