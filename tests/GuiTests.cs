@@ -220,7 +220,10 @@ public class GuiTests : Harness
 		Assert.Equal(1f, renderer.color.a);
 		Engine.Run(2f);
 		Assert.Same(second, renderer.sprite);
-		Assert.False(display.IsDisplaying);
+		display.ShowMessage(new Message(pulse, 2f, 0.5f));
+		display.ShowSprite(first);
+		Engine.Run(0.1f);
+		Assert.Same(first, renderer.sprite);
 	}
 
 	[Fact]

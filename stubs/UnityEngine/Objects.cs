@@ -77,7 +77,6 @@ namespace UnityEngine
 			foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public T[] GetComponents<T>() where T : Component { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)c); }
 		public Component[] GetComponents(Type type) { return components.FindAll(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
 		public T GetComponentInChildren<T>() where T : Component
 		{
@@ -89,7 +88,6 @@ namespace UnityEngine
 		{
 			return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)c);
 		}
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> found = new List<Component>();
@@ -132,7 +130,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
-		public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return go.GetComponentsInChildren<T>(includeInactive); }

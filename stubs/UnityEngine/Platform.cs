@@ -49,14 +49,11 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return held.Contains(key) && !heldBefore.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !held.Contains(key) && heldBefore.Contains(key); }
 		public static int touchCount { get { return touchList.Length; } }
-		public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
 		public static Touch GetTouch(int index) { return touchList[index]; }
 		/// <summary>The first finger stands for the mouse, as on a device.</summary>
 		public static Vector3 mousePosition { get { return touchList.Length > 0 ? touchList[0].position : Vector2.zero; } }
 		public static bool GetMouseButton(int button) { return button == 0 && touchList.Length > 0 && touchList[0].phase != TouchPhase.Ended; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && touchList.Length > 0 && touchList[0].phase == TouchPhase.Began; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && touchList.Length > 0 && touchList[0].phase == TouchPhase.Ended; }
 	}
 
@@ -126,14 +123,9 @@ namespace UnityEngine
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static void SetString(string key, string value) { Set(key, value); }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values)); }
 	}
 
@@ -153,7 +145,6 @@ namespace UnityEngine
 	public sealed class WWW
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-		public string url { get; private set; }
 		public bool isDone { get; private set; }
 		public string error { get; private set; }
 		public byte[] bytes { get; private set; }
@@ -161,7 +152,6 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			this.url = url;
 			try
 			{
 				if (url.StartsWith("file://")) bytes = File.ReadAllBytes(new Uri(url).LocalPath);

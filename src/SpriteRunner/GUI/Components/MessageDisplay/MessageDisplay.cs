@@ -113,8 +113,10 @@ namespace SpriteRunner.GUI.Components.MessageDisplay
             float tEnd = _currentMessage.duration * _currentMessage.pulsateSpeed;
 
             // If tEnd is below π this comes to zero, so the loop never runs and the message is
-            // skipped at once.
+            // skipped after one frame: the frame lets UpdateComponent store this coroutine's handle
+            // before it is cleared below, so the display does not stay taken.
             float tReq = Mathf.FloorToInt(tEnd / Mathf.PI) * Mathf.PI;
+            yield return null;
 
             while (tCurrent < tReq)
             {
