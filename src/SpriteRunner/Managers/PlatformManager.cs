@@ -20,7 +20,6 @@ namespace SpriteRunner.Managers
         public float distanceAhead = 40.0f;
 
         private Queue<PlatformQueueEntry> queue = new Queue<PlatformQueueEntry>();
-        private List<Platform> platforms = new List<Platform>();
         private Transform mainCamera;
         // Right end of the last platform placed.
         private float endX;
@@ -72,7 +71,6 @@ namespace SpriteRunner.Managers
 
             Platform platform = (Platform)Instantiate(prefab, position, Quaternion.identity);
             platform.onDestroy += OnPlatformDestroyed;
-            platforms.Add(platform);
 
             KeepOneActive(platform.pickups, platform.canSpawnPickup);
             KeepOneActive(platform.hazards, true);
@@ -93,8 +91,6 @@ namespace SpriteRunner.Managers
 
         private void OnPlatformDestroyed(Platform platform)
         {
-            platforms.Remove(platform);
-
             // Platforms also report while the level unloads, when the camera may already be gone.
             if (mainCamera != null)
                 SpawnPlatforms();
