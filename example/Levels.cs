@@ -185,6 +185,8 @@ public static class Levels
 		instructions.indicatorFire = Faded(Make("IndicatorFire", instructions.transform, -5f, 1f, 0f), 1f, 1f);
 		instructions.indicatorIce = Faded(Make("IndicatorIce", instructions.transform, -3f, 1f, 0f), 1f, 1f);
 		Faded(Text("HowTo", instructions.transform, 0f, 3.5f, "Top right jumps, bottom right slides, left half switches fire and ice. Tap to start").gameObject, 0f, 0f);
+		// Off until GameManager shows it, which it does on the first run only.
+		instructions.gameObject.SetActive(false);
 
 		GameObject hud = Make("Hud", gui, 0f, 0f, 11f);
 		Add<Hud>(hud).textScore = Text("Score", hud.transform, -6f, 4f, "0");

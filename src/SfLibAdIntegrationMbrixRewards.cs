@@ -79,6 +79,7 @@ public class SfLibAdIntegrationMbrixRewards:SfLibAdIntegration
 			}
 			else if (_cacheSuccess) {
 				Debug.Log ("Sparrow: Mediabrix Rewards - Ad already cached");
+				plc = placement;
 				fireCache(plc);
 			}
 			else if (adRequested) {

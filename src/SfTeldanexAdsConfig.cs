@@ -147,7 +147,7 @@ public class SfTeldanexAdsConfig : MonoBehaviour {
 			yield return wwwXML;
 
 			// DONE?
-			if (wwwXML.isDone) {
+			if (wwwXML.isDone && wwwXML.error == null) {
 				data = wwwXML.text;
 				// WWW ERROR: failed to XML/URL Request
 			} else {
@@ -259,7 +259,7 @@ public class SfTeldanexAdsConfig : MonoBehaviour {
 			// everything went fine - build cachedAd Data
 			LSADCACHE ac = new LSADCACHE ();
 			if (wwwT.error != null) {
-                TrackAdError(placement, null, 8);
+                TrackAdError(placement, wwwT, 8);
 				callback.onCacheFail (placement);
 				break;
 			}

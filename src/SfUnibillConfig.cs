@@ -110,13 +110,13 @@ public class SfUnibillConfig : MonoBehaviour
 		
 		if(item._windowsPhone8AppStore._override)
 		{
-			windowsPhone8AppStore.Add("WindowPhone8.Id",item._windowsPhone8AppStore._id);
+			windowsPhone8AppStore.Add("WindowsPhone8.Id",item._windowsPhone8AppStore._id);
 		}
 		platformDict.Add("WindowsPhone8",windowsPhone8AppStore);
 		
 		if(item._windowsAppStore._override)
 		{
-			windowsAppStore.Add("Windows8_1",item._windowsAppStore._id);
+			windowsAppStore.Add("Windows8_1.Id",item._windowsAppStore._id);
 		}
 		platformDict.Add("Windows8_1",windowsAppStore);
 

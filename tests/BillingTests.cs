@@ -81,13 +81,20 @@ public class BillingTests : Harness
 	}
 
 	[Fact]
-	public void UnibillInventoryNamesTheAmazonPlatformForAnyStoreButGooglePlay()
+	public void UnibillInventoryNamesTheAmazonPlatformForAnyStoreButGooglePlayAndEachStoresOverride()
 	{
 		Boot();
 		Sparrow.GetInstance().androidStore = Sparrow.AndroidStore.Amazon;
+		SfPurchase noAds = SfLibBillerManager._purchases.Find(p => p._id == "noads");
+		noAds._windowsPhone8AppStore._override = noAds._windowsAppStore._override = true;
+		noAds._windowsPhone8AppStore._id = "wp8.noads";
+		noAds._windowsAppStore._id = "w8.noads";
 		SfLibBillerManager.Initialise(Sparrow.GetInstance());
 		Assert.Equal("AmazonAppstore", (string)Inventory()["androidBillingPlatform"]);
 		Assert.IsType<SfBillerIntegrationUnibill>(Biller);
+		JToken platforms = Inventory()["purchasableItems"]["noads"]["platforms"];
+		Assert.Equal("wp8.noads", (string)platforms["WindowsPhone8"]["WindowsPhone8.Id"]);
+		Assert.Equal("w8.noads", (string)platforms["Windows8_1"]["Windows8_1.Id"]);
 	}
 
 	[Fact]

@@ -36,12 +36,13 @@ public class GameTests : Harness
 		if (!hazards) foreach (Platform p in prefabs) foreach (GameObject h in p.hazards) h.transform.localPosition += Vector3.up * 100f;
 	}
 
+	/// <summary>The instructions show on the first run only; a later run starts at once.</summary>
 	static void StartRun(bool hazards, params string[] prefabNames)
 	{
 		Engine.LoadLevel("game");
 		Trim(hazards, prefabNames);
 		Engine.Step();
-		Tap("Instructions");
+		if (GameObject.Find("Instructions") != null) Tap("Instructions");
 		Engine.Step();
 	}
 
@@ -105,7 +106,7 @@ public class GameTests : Harness
 		Key(KeyCode.Escape, 0f);
 		Assert.Equal("menu", Application.loadedLevelName);
 		StartRun(true, "Flat", "Gap");
-		Key(KeyCode.Escape, 0f);
+		Key(KeyCode.Escape, 0.2f);
 		Assert.Equal("menu", Application.loadedLevelName);
 		Assert.False(Engine.quitRequested);
 		Key(KeyCode.Escape, 0f);
@@ -429,7 +430,6 @@ public class GameTests : Harness
 		Tap("Retry");
 		Assert.Equal("game", Application.loadedLevelName);
 		Engine.Step();
-		Tap("Instructions");
 		Runner.Die(PlayerDeathCause.Fell);
 		Engine.Run(0.6f);
 		Tap("Menu");

@@ -120,7 +120,7 @@ public class GuiTests : Harness
 	public void InstructionsFadeInThenOutWhenPlayIsTapped()
 	{
 		Engine.LoadLevel("game");
-		Engine.Step();
+		Engine.Run(2 * Engine.frameTime);
 		Material panel = GameObject.Find("Panel").GetComponent<SpriteRenderer>().material;
 		Assert.Equal(0f, panel.color.a);
 		Engine.Run(0.4f);
@@ -167,7 +167,7 @@ public class GuiTests : Harness
 	[Fact]
 	public void NumberVisualiserLaysDigitsAndBarScales()
 	{
-		NumberVisualiser right = null, left = null;
+		NumberVisualiser right = null, left = null, centre = null;
 		Bar bar = null;
 		Engine.Build(() =>
 		{
@@ -175,15 +175,18 @@ public class GuiTests : Harness
 			font.numberSprites = Enumerable.Range(0, 10).Select(digit => new Sprite(digit.ToString(), 1f, 2f)).ToList();
 			right = Add<NumberVisualiser>("Right");
 			left = Add<NumberVisualiser>("Left");
-			right.numberFont = left.numberFont = font;
-			right.number = left.number = 305;
+			centre = Add<NumberVisualiser>("Centre");
+			right.numberFont = left.numberFont = centre.numberFont = font;
+			right.number = left.number = centre.number = 305;
 			left.fontAlign = FontAlign.Left;
+			centre.fontAlign = FontAlign.Center;
 			bar = Add<Bar>("Bar");
 			bar.GetComponent<SpriteRenderer>().sprite = new Sprite("bar", 2f, 1f);
 			bar.maxBarSize = new Vector2(4f, 3f);
 		});
 		Assert.Equal("3@0.5 0@1.55 5@2.6", Digits(right));
 		Assert.Equal("5@-0.5 0@-1.55 3@-2.6", Digits(left));
+		Assert.Equal("3@-1.05 0@0 5@1.05", Digits(centre));
 		right.Number = 7;
 		Assert.Equal("7@0.5", Digits(right));
 		Assert.Equal(new Vector3(2f, 3f, 1f), bar.transform.localScale);
@@ -222,14 +225,17 @@ public class GuiTests : Harness
 		Assert.Same(second, renderer.sprite);
 		display.ShowMessage(new Message(pulse, 2f, 0.5f));
 		display.ShowSprite(first);
-		Engine.Run(0.1f);
+		Engine.Run(0.8f);
+		Assert.Same(pulse, renderer.sprite);
+		Assert.InRange(renderer.color.a, 0.9f, 1f);
+		Engine.Run(0.85f);
 		Assert.Same(first, renderer.sprite);
 	}
 
 	[Fact]
 	public void FaderFadesAfterItsDelayAndSwitchesOff()
 	{
-		Fader sprite = null, text = null;
+		Fader sprite = null, text = null, both = null;
 		Engine.Build(() =>
 		{
 			sprite = Add<SpriteRenderer>("Sprite").gameObject.AddComponent<Fader>();
@@ -240,10 +246,14 @@ public class GuiTests : Harness
 			text = mesh.gameObject.AddComponent<Fader>();
 			text.useStartingAlpha = text.fadeInOnEnable = true;
 			text.gameObject.SetActive(false);
+			both = Add<SpriteRenderer>("Both").gameObject.AddComponent<Fader>();
+			both.fadeInOnEnable = both.disableAfterFadeOut = true;
+			both.gameObject.SetActive(false);
 		});
 		Material spriteMaterial = sprite.GetComponent<SpriteRenderer>().material, textMaterial = text.GetComponent<MeshRenderer>().material;
 		sprite.FadeOut();
 		text.gameObject.SetActive(true);
+		both.gameObject.SetActive(true);
 		Engine.Run(0.45f);
 		Assert.Equal(1f, spriteMaterial.color.a);
 		Assert.InRange(textMaterial.color.a, 0.2f, 0.4f);
@@ -254,6 +264,13 @@ public class GuiTests : Harness
 		Assert.Equal(0.6f, textMaterial.color.a, 3);
 		Assert.Equal(0f, spriteMaterial.color.a);
 		Assert.False(sprite.gameObject.activeSelf);
+		Assert.True(both.gameObject.activeSelf);
+		both.FadeOut();
+		Engine.Run(0.5f);
+		both.FadeIn();
+		Engine.Run(1.1f);
+		Assert.True(both.gameObject.activeSelf);
+		Assert.Equal(1f, both.Alpha);
 	}
 
 	[Fact]
@@ -291,12 +308,15 @@ public class GuiTests : Harness
 	[Fact]
 	public void ParallaxScrollerWrapsLayersToTheRight()
 	{
-		ParallaxScroller layer = null, tiles = null;
+		ParallaxScroller layer = null, scaled = null, tiles = null;
 		Engine.Build(() =>
 		{
 			Camera();
 			layer = Make("Layer", null, -5f, 1f).AddComponent<ParallaxScroller>();
 			layer.gameObject.AddComponent<SpriteRenderer>().sprite = new Sprite("layer", 4f, 2f);
+			scaled = Make("Scaled", null, -5f, 1f).AddComponent<ParallaxScroller>();
+			scaled.transform.localScale = new Vector3(2f, 2f, 1f);
+			scaled.gameObject.AddComponent<SpriteRenderer>().sprite = new Sprite("scaled", 4f, 2f);
 			tiles = Make("Tiles", null, 0f, 0f).AddComponent<ParallaxScroller>();
 			tiles.alignChildren = true;
 			for (int i = 0; i < 2; i++)
@@ -305,7 +325,7 @@ public class GuiTests : Harness
 				tile.AddComponent<SpriteRenderer>().sprite = new Sprite("tile", 4f, 2f);
 				tile.AddComponent<Rigidbody>();
 			}
-			layer.speed = tiles.speed = -10f;
+			layer.speed = scaled.speed = tiles.speed = -10f;
 			foreach (Rigidbody body in Engine.Live<Rigidbody>()) body.useGravity = false;
 		});
 		Transform tile0 = tiles.transform.GetChild(0), tile1 = tiles.transform.GetChild(1);
@@ -316,6 +336,7 @@ public class GuiTests : Harness
 		Assert.InRange(layer.transform.position.x, 9f, 10.34f);
 		Engine.Run(0.3f);
 		Assert.Equal(3.99f, tile1.position.x - tile0.position.x, 3);
+		Assert.InRange(scaled.transform.position.x, 10f, 12.34f);
 	}
 
 	[Fact]

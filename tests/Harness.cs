@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using SpriteRunner.Managers;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -23,7 +24,7 @@ public abstract class Harness : IDisposable
 		Application.persistentDataPath = dataFolder;
 		Levels.configUrl = Url("stubs/server/config.txt");
 		Levels.Register();
-		ResetStatics(typeof(SfLibAdPlacementManager), typeof(SfAd), typeof(SfMediabrixConfig), typeof(MediabrixPlugin),
+		ResetStatics(typeof(GameManager), typeof(SfLibAdPlacementManager), typeof(SfAd), typeof(SfMediabrixConfig), typeof(MediabrixPlugin),
 			typeof(SfLibBillerManager), typeof(Unibill.Impl.Unibiller), typeof(OnePF.OpenIAB), typeof(OpenIABEventManager));
 	}
 

@@ -194,6 +194,11 @@ public class SparrowTests : Harness
 		Assert.Equal(2, PlayerPrefs.GetInt("sf-vg-extralife", 0));
 		Assert.Equal(25, PlayerPrefs.GetInt("sf-vc-balance", 0));
 		Assert.Equal(2, SfAd.impressionCount);
+		SfLibAdIntegration rewards = Integration("mbrix-rewards");
+		rewards.cacheAd("early", SfAd.AdType.FullScreen, SfAd.Rewards.VirtualCurrency, SfAd.CustomRewards.None, null, 0);
+		Engine.Run(0.1f);
+		rewards.cacheAd("late", SfAd.AdType.FullScreen, SfAd.Rewards.VirtualCurrency, SfAd.CustomRewards.None, null, 0);
+		Assert.True(Logged("no ad placement late"));
 	}
 
 	[Fact]

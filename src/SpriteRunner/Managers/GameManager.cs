@@ -11,8 +11,8 @@ namespace SpriteRunner.Managers
     {
         public delegate void GameStateChangedHandler();
         /// <summary>
-        /// Static, so it survives scene reloads. Nothing shown ever sets it to true, so
-        /// instructions come back on each load.
+        /// Static, so it survives scene reloads: set once the instructions show, so they show
+        /// only on the first load.
         /// </summary>
         public static bool instructionsShown = false;
 
@@ -78,9 +78,9 @@ namespace SpriteRunner.Managers
 
         private void Update()
         {
-            // GetKey fires on every frame the key is held. The first frame loads the menu, and if
-            // the key is still held once the menu is loaded, the app quits.
-            if (Input.GetKey(KeyCode.Escape))
+            // GetKeyDown fires only on the frame the key goes down, so holding it on the way back to
+            // the menu does not also quit.
+            if (Input.GetKeyDown(KeyCode.Escape))
             {
                 if(Application.loadedLevelName.Equals("menu"))
                 {
@@ -147,7 +147,7 @@ namespace SpriteRunner.Managers
 
                 // The background is held still while the instructions show.
                 BackgroundScrollingEnabled = false;
-                instructionsShown = false;
+                instructionsShown = true;
             }
             else
             {

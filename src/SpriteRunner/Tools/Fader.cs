@@ -56,12 +56,15 @@ namespace SpriteRunner.Tools
         public void FadeOut()
         {
             float num = (!this.useStartingAlpha) ? this.maxAlpha : this.startingAlpha;
+            // A fade still running is stopped, so only the newest one writes the alpha.
+            base.StopAllCoroutines();
             base.StartCoroutine(this.UpdateFade(num, 0f));
         }
         [ContextMenu("Fade in")]
         public void FadeIn()
         {
             float num = (!this.useStartingAlpha) ? this.maxAlpha : this.startingAlpha;
+            base.StopAllCoroutines();
             base.StartCoroutine(this.UpdateFade(0f, num));
         }
         /// <summary>
@@ -86,9 +89,8 @@ namespace SpriteRunner.Tools
             // The loop can end a frame short of the target, so the exact end value is written
             // here.
             this.Alpha = endAlpha;
-            // This runs after either direction, so a fade in also deactivates the object when this
-            // flag is set.
-            if (this.disableAfterFadeOut)
+            // Only a fade out deactivates the object.
+            if (this.disableAfterFadeOut && endAlpha == 0f)
             {
                 this.gameObject.SetActive(false);
             }

@@ -29,9 +29,9 @@ namespace SpriteRunner.Tools
             if (this.spriteRenderers.Length > 0)
             {
                 this.spriteRenderer = this.spriteRenderers[0];
+                // The renderer's bounds are in world space, so they already hold the scale.
                 Vector3 size = this.spriteRenderer.bounds.size;
-                Vector3 lossyScale = base.transform.lossyScale;
-                this.size = new Vector2(size.x * lossyScale.x, size.y * lossyScale.y);
+                this.size = new Vector2(size.x, size.y);
                 // The last child starts as the rightmost tile, the one the next wrapped tile is
                 // placed behind.
                 this.lastChild = this.spriteRenderers[this.spriteRenderers.Length - 1];

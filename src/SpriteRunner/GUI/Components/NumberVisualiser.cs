@@ -50,6 +50,16 @@ namespace SpriteRunner.GUI.Components
             float offset = 0;
             int align = (int)fontAlign;
 
+            // Centred digits are laid out rightward from half the number's width left of the
+            // anchor.
+            if (align == 0)
+            {
+                align = 1;
+                offset = spacing / 2;
+                foreach (Sprite s in sprites)
+                    offset -= (s.bounds.size.x + spacing) / 2;
+            }
+
             for (int j = 0; j < sprites.Count; j++)
             {
                 // With align -1 the digits are laid out from the last one leftward, so the

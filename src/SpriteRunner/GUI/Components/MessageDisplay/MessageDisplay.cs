@@ -108,15 +108,13 @@ namespace SpriteRunner.GUI.Components.MessageDisplay
         {
             float tCurrent = 0;
             // Runs the sine in scaled time. With duration 1.5 and speed 4, tEnd is 6, and it is
-            // floored to a whole number of half-periods, 3π/2 about 4.71, so the pulse ends near
+            // floored to a whole number of half-periods, π about 3.14, so the pulse ends near
             // zero alpha.
             float tEnd = _currentMessage.duration * _currentMessage.pulsateSpeed;
 
-            // If tEnd is below π this comes to zero, so the loop never runs and the message is
-            // skipped after one frame: the frame lets UpdateComponent store this coroutine's handle
-            // before it is cleared below, so the display does not stay taken.
-            float tReq = Mathf.FloorToInt(tEnd / Mathf.PI) * Mathf.PI;
-            yield return null;
+            // At least one half-period, so a tEnd below π still pulses once rather than being
+            // skipped.
+            float tReq = Mathf.Max(1, Mathf.FloorToInt(tEnd / Mathf.PI)) * Mathf.PI;
 
             while (tCurrent < tReq)
             {
