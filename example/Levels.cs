@@ -153,7 +153,7 @@ public static class Levels
 	{
 		Transform gui = Cameras("Background");
 		Transform background = GameObject.FindGameObjectWithTag("Background").transform;
-		ParallaxScroller far = Add<ParallaxScroller>(Make("Far", background, 0f, 2f, 20f));
+		ParallaxScroller far = Add<ParallaxScroller>(Make("Far", background, 0f, 2f, 8f));
 		Sprite(far.gameObject, 40f, 10f);
 		ParallaxScroller near = Add<ParallaxScroller>(Make("Near", background, 0f, 0f, 5f));
 		near.alignChildren = true;

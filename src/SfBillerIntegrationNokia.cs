@@ -255,8 +255,12 @@ public class SfBillerIntegrationNokia : SfLibBillerIntegration
 	}
 
 	void OnBillerNotSupported(string error) {
+		bool restoring = _integrationState == enNokiaBillerStates.INITIALIZING_FOR_RESTORE;
 		_integrationState  = enNokiaBillerStates.LIMBO;
-		OnPurchaseFailed(_lastPurchaseAttemptID);
+		if(restoring)
+			OnTransactionsRestored(false);
+		else
+			OnPurchaseFailed(_lastPurchaseAttemptID);
 		Debug.Log("NokiaX - biller not supported");
 	}
 }

@@ -154,14 +154,17 @@ public class BillingTests : Harness
 	}
 
 	[Fact]
-	public void NokiaReportsThePurchaseFailedWhenBillingIsNotSupported()
+	public void NokiaReportsThePurchaseOrRestoreFailedWhenBillingIsNotSupported()
 	{
 		BootNokia();
 		OnePF.OpenIAB.init(new Dictionary<string, string>());
+		Assert.True(Restore());
+		Assert.Equal(new[] { "restored False" }, outcomes);
+		OnePF.OpenIAB.init(new Dictionary<string, string>());
 		Assert.True(Buy("noads"));
-		Assert.Equal(new[] { "failed noads" }, outcomes);
+		Assert.Equal(new[] { "restored False", "failed noads" }, outcomes);
 		Assert.True(Buy("coins"));
-		Assert.Equal(new[] { "failed noads", "failed coins" }, outcomes);
+		Assert.Equal(new[] { "restored False", "failed noads", "failed coins" }, outcomes);
 	}
 
 	[Fact]

@@ -135,13 +135,13 @@ public class GameTests : Harness
 		Assert.False(Singleton<InstructionsMenu>.Instance.GetComponent<BoxCollider>().enabled);
 		Assert.True(Singleton<Hud>.Instance.gameObject.activeSelf && Singleton<ScoreManager>.Instance.gameObject.activeSelf);
 		Assert.True(far.enabled && near.enabled);
-		Assert.Equal(20f, far.speed);
+		Assert.Equal(8f, far.speed);
 		Assert.Equal(5f, near.speed);
 		Assert.Equal(Vector3.zero, Runner.transform.position);
 		Assert.Equal(0f, Engine.Live<Platform>()[0].transform.position.x);
 		Engine.Run(0.35f);
 		Assert.Equal(0f, panel.Alpha);
-		Assert.InRange(far.transform.position.x, 6f, 8f);
+		Assert.InRange(far.transform.position.x, 2.4f, 3.2f);
 		Assert.Empty(Engine.errors);
 	}
 
@@ -160,7 +160,7 @@ public class GameTests : Harness
 		Assert.Equal(12f, Game.speed);
 		Engine.Run(0.5f);
 		Assert.Equal(14f, Game.speed);
-		Assert.Equal(28f, GameObject.Find("Far").GetComponent<ParallaxScroller>().speed);
+		Assert.Equal(11.2f, GameObject.Find("Far").GetComponent<ParallaxScroller>().speed, 4);
 		Assert.Equal(14f, MainCamera.rigidbody.velocity.x);
 		Runner.Die(PlayerDeathCause.Fell);
 		Engine.Run(1f);
@@ -311,8 +311,10 @@ public class GameTests : Harness
 		Player player = RunAtHazards(ElementalType.Fire, ElementalType.Ice);
 		Assert.Equal(PlayerDeathCause.Extinguished, player.DeathCause);
 		Assert.Equal("Dying", StateName);
+		string score = Singleton<Hud>.Instance.textScore.text;
 		Engine.Run(1.9f);
 		Assert.True(player);
+		Assert.Equal(score, Singleton<Hud>.Instance.textScore.text);
 		Engine.Run(0.2f);
 		Assert.False(player);
 		Engine.Run(0.5f);

@@ -25,8 +25,8 @@ namespace SpriteRunner.Managers
         private void Update()
         {
             Player player = Singleton<GameManager>.Instance.Player;
-            // No player before the spawn or after death.
-            if (player == null) return;
+            // No player before the spawn, and no more score once it dies (a dying body still runs).
+            if (player == null || player.IsDead) return;
 
             float playerX = player.transform.position.x;
             score += (playerX - lastPlayerX) * Multiplier;
