@@ -70,8 +70,6 @@ public class SparrowTests : Harness
 		Engine.Run(0.1f);
 	}
 
-	// issue 4, job 1
-
 	[Fact]
 	public void SparrowStartReadsBundleAndServerSettingsCountsBootsAndKeepsUid()
 	{
@@ -133,8 +131,6 @@ public class SparrowTests : Harness
 		foreach (string name in new[] { "mbrix", "mbrix-rescue", "mbrix-rewards", "mbrix-block" }) Assert.Null(Integration(name));
 		Assert.NotNull(Integration("lsf"));
 	}
-
-	// issue 4, job 2
 
 	[Fact]
 	public void MediabrixStartsRegistersItsZonesAndServesTheMenuAdOnReturn()
@@ -233,8 +229,6 @@ public class SparrowTests : Harness
 		Assert.Equal(0, SfAd.impressionCount);
 	}
 
-	// issue 4, job 3
-
 	[Fact]
 	public void VungleTakesItsSettingsFromTheServer()
 	{
@@ -248,8 +242,6 @@ public class SparrowTests : Harness
 		Assert.Equal("Yes", SfVungleConfig._confirmYes);
 	}
 
-	// issue 4, job 4
-
 	[Fact]
 	public void PlacementShowsAtOnceThroughTheFirstIntegrationThatCanShow()
 	{
@@ -262,8 +254,6 @@ public class SparrowTests : Harness
 		Assert.False(Logged("MediabrixPlugin: Load zone-rewards"));
 		Assert.Equal(1, SfAd.impressionCount);
 	}
-
-	// issue 5, jobs 1 and 2
 
 	[Fact]
 	public void MoreGamesRequestsTheServedAdAndShowsItCentredWithBeacons()
@@ -348,8 +338,6 @@ public class SparrowTests : Harness
 		Assert.Same(handler._currentGif._frames[0], AdTexture().texture);
 	}
 
-	// issue 5, job 3
-
 	[Fact]
 	public void TapOnTheShownAdOpensItsLinkAndClosesIt()
 	{
@@ -362,8 +350,6 @@ public class SparrowTests : Harness
 		Assert.False(AdRoot().activeSelf);
 		Assert.Equal(0, PlayerPrefs.GetInt("sf-adactive", 1));
 	}
-
-	// issue 5, job 4 (and issue 4: a cache failure moves on)
 
 	[Fact]
 	public void MenuMoreGamesAndGameOverAdsComeFromTheAdServer()
