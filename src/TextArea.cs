@@ -12,7 +12,7 @@ public class TextArea : MonoBehaviour
     private string previousLongString = string.Empty;
     private void Awake()
     {
-        this.textMesh = base.GetComponent<TextMesh>();
+        this.textMesh = this.GetComponent<TextMesh>();
         this.previousLongString = string.Empty;
     }
     [ContextMenu("Update")]

@@ -20,12 +20,12 @@ namespace SpriteRunner.Tools
         /// These are plain public fields, so assigning with = replaces earlier listeners. Use += to
         /// add one.
         /// </summary>
-        public ColliderCallback.OnCollisionEnterHandler onCollisionEnter;
-        public ColliderCallback.OnCollisionStayHandler onCollisionStay;
-        public ColliderCallback.OnCollisionExitHandler onCollisionExit;
-        public ColliderCallback.OnTriggerEnterHandler onTriggerEnter;
-        public ColliderCallback.OnTriggerStayHandler onTriggerStay;
-        public ColliderCallback.OnTriggerExitHandler onTriggerExit;
+        public OnCollisionEnterHandler onCollisionEnter;
+        public OnCollisionStayHandler onCollisionStay;
+        public OnCollisionExitHandler onCollisionExit;
+        public OnTriggerEnterHandler onTriggerEnter;
+        public OnTriggerStayHandler onTriggerStay;
+        public OnTriggerExitHandler onTriggerExit;
         private void OnCollisionEnter(Collision collision)
         {
             // With no listeners the event is dropped.
@@ -33,42 +33,42 @@ namespace SpriteRunner.Tools
             {
                 // Passing this object's collider as the source lets one handler serve several
                 // callbacks.
-                this.onCollisionEnter(base.collider, collision);
+                this.onCollisionEnter(this.collider, collision);
             }
         }
         private void OnCollisionStay(Collision collision)
         {
             if (this.onCollisionStay != null)
             {
-                this.onCollisionStay(base.collider, collision);
+                this.onCollisionStay(this.collider, collision);
             }
         }
         private void OnCollisionExit(Collision collision)
         {
             if (this.onCollisionExit != null)
             {
-                this.onCollisionExit(base.collider, collision);
+                this.onCollisionExit(this.collider, collision);
             }
         }
         private void OnTriggerEnter(Collider collider)
         {
             if (this.onTriggerEnter != null)
             {
-                this.onTriggerEnter(base.collider, collider);
+                this.onTriggerEnter(this.collider, collider);
             }
         }
         private void OnTriggerStay(Collider collider)
         {
             if (this.onTriggerStay != null)
             {
-                this.onTriggerStay(base.collider, collider);
+                this.onTriggerStay(this.collider, collider);
             }
         }
         private void OnTriggerExit(Collider collider)
         {
             if (this.onTriggerExit != null)
             {
-                this.onTriggerExit(base.collider, collider);
+                this.onTriggerExit(this.collider, collider);
             }
         }
     }

@@ -33,8 +33,8 @@ namespace SpriteRunner.Tools
         }
         private void Awake()
         {
-            this.spriteRenderer = base.GetComponent<SpriteRenderer>();
-            this.meshRenderer = base.GetComponent<MeshRenderer>();
+            this.spriteRenderer = this.GetComponent<SpriteRenderer>();
+            this.meshRenderer = this.GetComponent<MeshRenderer>();
             // The starting alpha is read only from a MeshRenderer's material. Reading it here
             // captures the value before OnEnable can zero it.
             if (this.useStartingAlpha && this.meshRenderer)
@@ -55,17 +55,17 @@ namespace SpriteRunner.Tools
         [ContextMenu("Fade out")]
         public void FadeOut()
         {
-            float num = (!this.useStartingAlpha) ? this.maxAlpha : this.startingAlpha;
+            float targetAlpha = this.useStartingAlpha ? this.startingAlpha : this.maxAlpha;
             // A fade still running is stopped, so only the newest one writes the alpha.
-            base.StopAllCoroutines();
-            base.StartCoroutine(this.UpdateFade(num, 0f));
+            this.StopAllCoroutines();
+            this.StartCoroutine(this.UpdateFade(targetAlpha, 0f));
         }
         [ContextMenu("Fade in")]
         public void FadeIn()
         {
-            float num = (!this.useStartingAlpha) ? this.maxAlpha : this.startingAlpha;
-            base.StopAllCoroutines();
-            base.StartCoroutine(this.UpdateFade(0f, num));
+            float targetAlpha = this.useStartingAlpha ? this.startingAlpha : this.maxAlpha;
+            this.StopAllCoroutines();
+            this.StartCoroutine(this.UpdateFade(0f, targetAlpha));
         }
         /// <summary>
         /// Linear fade over fadeTime seconds after fadeDelay. For example, with fadeTime 2, from 0
@@ -75,15 +75,15 @@ namespace SpriteRunner.Tools
         {
             this.Alpha = startingAlpha;
             yield return new WaitForSeconds(this.fadeDelay);
-            float time = Time.time;
+            float startTime = Time.time;
             float deltaAlpha = endAlpha - startingAlpha;
-            while (Time.time - time < this.fadeTime)
+            while (Time.time - startTime < this.fadeTime)
             {
-                float elapsed = Time.time - time;
+                float elapsed = Time.time - startTime;
                 float percent = elapsed / this.fadeTime;
-                float change = startingAlpha + percent * deltaAlpha;
+                float currentAlpha = startingAlpha + percent * deltaAlpha;
                 // Clamping keeps the alpha within 0..maxAlpha even if a frame overshoots.
-                this.Alpha = Mathf.Clamp(change, 0f, this.maxAlpha);
+                this.Alpha = Mathf.Clamp(currentAlpha, 0f, this.maxAlpha);
                 yield return null;
             }
             // The loop can end a frame short of the target, so the exact end value is written
@@ -94,7 +94,6 @@ namespace SpriteRunner.Tools
             {
                 this.gameObject.SetActive(false);
             }
-            yield break;
         }
         private void SetAlpha(float alpha)
         {
@@ -112,12 +111,12 @@ namespace SpriteRunner.Tools
             }
             if (this.meshRenderer)
             {
-                Material[] materials2 = this.meshRenderer.materials;
-                foreach (Material material2 in materials2)
+                Material[] materials = this.meshRenderer.materials;
+                foreach (Material material in materials)
                 {
-                    Color color2 = material2.color;
-                    color2.a = this.Alpha;
-                    material2.color = color2;
+                    Color color = material.color;
+                    color.a = this.Alpha;
+                    material.color = color;
                 }
             }
         }

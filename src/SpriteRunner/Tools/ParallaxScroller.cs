@@ -23,9 +23,9 @@ namespace SpriteRunner.Tools
             {
                 // The integer overload excludes the max, so the offset is -1 or 0. A speed of 8
                 // becomes 7 or 8.
-                this.speed += (float)Random.Range(-1, 1);
+                this.speed += Random.Range(-1, 1);
             }
-            this.spriteRenderers = base.GetComponentsInChildren<SpriteRenderer>();
+            this.spriteRenderers = this.GetComponentsInChildren<SpriteRenderer>();
             if (this.spriteRenderers.Length > 0)
             {
                 this.spriteRenderer = this.spriteRenderers[0];
@@ -50,20 +50,20 @@ namespace SpriteRunner.Tools
         }
         private void UpdateParallax()
         {
-            Vector3 velocity = base.rigidbody.velocity;
+            Vector3 velocity = this.rigidbody.velocity;
             velocity.x = this.speed;
-            base.rigidbody.velocity = velocity;
-            Vector3 point = base.transform.position + new Vector3(this.size.x / 2f, 0f, 0f);
+            this.rigidbody.velocity = velocity;
+            Vector3 boundRight = this.transform.position + new Vector3(this.size.x / 2f, 0f, 0f);
             // The right edge reaching viewport x 0 means the whole object is off the left of the
             // screen.
-            Vector3 vector = this.mainCamera.WorldToViewportPoint(point);
-            if (vector.x <= 0f)
+            Vector3 viewportPoint = this.mainCamera.WorldToViewportPoint(boundRight);
+            if (viewportPoint.x <= 0f)
             {
-                Vector3 position = this.mainCamera.ViewportToWorldPoint(new Vector3(1f, vector.y, vector.z));
+                Vector3 position = this.mainCamera.ViewportToWorldPoint(new Vector3(1f, viewportPoint.y, viewportPoint.z));
                 // Shifting by half the width puts the object's left edge on the screen's right
                 // edge. For example, a width of 10 centers it 5 units past the edge.
                 position.x += 0.5f * this.size.x;
-                base.transform.position = position;
+                this.transform.position = position;
             }
         }
         private void UpdateAlignChildren()
@@ -76,13 +76,13 @@ namespace SpriteRunner.Tools
                 spriteRenderer.rigidbody.velocity = velocity;
                 Vector3 size = spriteRenderer.bounds.size;
                 Vector3 boundRight = this.GetBoundRight(spriteRenderer);
-                Vector3 vector = this.mainCamera.WorldToViewportPoint(boundRight);
-                if (vector.x <= 0f)
+                Vector3 viewportPoint = this.mainCamera.WorldToViewportPoint(boundRight);
+                if (viewportPoint.x <= 0f)
                 {
-                    Vector3 boundRight2 = this.GetBoundRight(this.lastChild);
+                    Vector3 lastBoundRight = this.GetBoundRight(this.lastChild);
                     // The 0.01 overlap keeps a seam from showing between adjacent tiles.
-                    boundRight2.x += size.x / 2f - 0.01f;
-                    spriteRenderer.transform.position = boundRight2;
+                    lastBoundRight.x += size.x / 2f - 0.01f;
+                    spriteRenderer.transform.position = lastBoundRight;
                     // The wrapped tile is now rightmost, so the next one lines up after it.
                     this.lastChild = spriteRenderer;
                 }

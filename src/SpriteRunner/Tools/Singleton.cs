@@ -14,22 +14,20 @@ namespace SpriteRunner.Tools
             {
                 // Unity's null check is also true for a destroyed instance, so a new search runs.
                 // Finding nothing returns null and searches again on the next access.
-                if (Singleton<T>.instance == null)
+                if (instance == null)
                 {
-                    GameObject[] array = GameObject.FindGameObjectsWithTag("Singletons");
-                    GameObject[] array2 = array;
-                    for (int i = 0; i < array2.Length; i++)
+                    GameObject[] singletons = GameObject.FindGameObjectsWithTag("Singletons");
+                    for (int i = 0; i < singletons.Length; i++)
                     {
-                        GameObject gameObject = array2[i];
-                        Component[] componentsInChildren = gameObject.GetComponentsInChildren(typeof(T), true);
+                        Component[] componentsInChildren = singletons[i].GetComponentsInChildren(typeof(T), true);
                         if (componentsInChildren.Length > 0)
                         {
-                            Singleton<T>.instance = (T)((object)componentsInChildren[0]);
+                            instance = (T)componentsInChildren[0];
                             break;
                         }
                     }
                 }
-                return Singleton<T>.instance;
+                return instance;
             }
         }
     }

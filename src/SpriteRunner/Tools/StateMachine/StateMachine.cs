@@ -29,11 +29,10 @@ namespace SpriteRunner.Tools.StateMachine
         protected bool IsStateAnimationPlaying(MonoBehaviour entity)
         {
             Animation animation = entity.animation;
-            string[] array = this.animationNames;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < this.animationNames.Length; i++)
             {
-                string animation2 = array[i];
-                if (animation.IsPlaying(animation2))
+                string animationName = this.animationNames[i];
+                if (animation.IsPlaying(animationName))
                 {
                     return true;
                 }
@@ -44,8 +43,8 @@ namespace SpriteRunner.Tools.StateMachine
         {
             // animationNames must be non-empty. With none, Range(0, 0) gives 0 and the index is
             // out of range.
-            int num = UnityEngine.Random.Range(0, this.animationNames.Length);
-            return this.animationNames[num];
+            int index = UnityEngine.Random.Range(0, this.animationNames.Length);
+            return this.animationNames[index];
         }
         protected void PlayRandomStateAnimation(MonoBehaviour entity)
         {
@@ -55,7 +54,7 @@ namespace SpriteRunner.Tools.StateMachine
         }
         public override string ToString()
         {
-            return string.Format(this.GetType().Name, new object[0]);
+            return this.GetType().Name;
         }
     }
     public struct Message
@@ -70,11 +69,11 @@ namespace SpriteRunner.Tools.StateMachine
             this.messageType = messageType;
         }
     }
-        /// <summary>
-        /// Runs one current state for an entity. Without an initial state, Update and HandleMessage
-        /// do nothing until ChangeState is called.
-        /// </summary>
-        public class StateMachine
+    /// <summary>
+    /// Runs one current state for an entity. Without an initial state, Update and HandleMessage
+    /// do nothing until ChangeState is called.
+    /// </summary>
+    public class StateMachine
     {
         public MonoBehaviour entity;
         public State PrevState
