@@ -123,7 +123,7 @@ public class SfTeldanexAdsConfig : MonoBehaviour {
 			Debug.Log ("ls ad error: WWW: "+((w != null) ? w.error : string.Empty) + " / IC: " + intercalCode);
 			s.TrackEvent ("sf-lsad-error", 
 				"WWW.error", (w != null) ? w.error : string.Empty, 
-				"code", (double)intercalCode
+				"code", intercalCode
 			);
 		}
 	}
@@ -336,7 +336,7 @@ public class SfTeldanexAdsConfig : MonoBehaviour {
 	/// The cached ad is removed even when nothing is shown, so every show needs a fresh loadAd.
 	/// </summary>
 	public void ShowAd (string placement) {
-		LSADCACHE ad = new LSADCACHE();
+		LSADCACHE ad;
 		if (adCache.TryGetValue (placement, out ad)) {
 			if (ad != null) {
 				var tex = ad.texture;

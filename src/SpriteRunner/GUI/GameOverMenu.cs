@@ -57,7 +57,7 @@ namespace SpriteRunner.GUI
            // With DontRequireReceiver, the call does nothing when no leaderboard script is
            // listening.
            _highScoreButton.SendMessage("SubmitScore", (long)_totalScore, SendMessageOptions.DontRequireReceiver);
-           Debug.Log("--- NORBELIX SUBMIT SCORE: " + (long)_totalScore);
+           Debug.Log("--- NORBELIX SUBMIT SCORE: " + _totalScore);
 
             if (_gameOverSFAD != null)
             {
