@@ -90,12 +90,12 @@ namespace SpriteRunner.GUI.Components.MessageDisplay
                 if (deltaTime < _currentMessage.fadeInTime)
                 {
                     float f = (deltaTime / _currentMessage.fadeInTime) * maxAlpha;
-                    Alpha = Mathf.Clamp(f, 0, 1);
+                    Alpha = Mathf.Clamp(f, 0, maxAlpha);
                     yield return null;
                 }
                 else
                 {
-                    Alpha = 1; // Ensure that we're visible
+                    Alpha = maxAlpha; // Ensure that we're visible
                     // Waiting on the nested coroutine keeps the handle non-null through the hold
                     // and the fade-out.
                     yield return StartCoroutine(Show());
@@ -144,7 +144,7 @@ namespace SpriteRunner.GUI.Components.MessageDisplay
                 if (deltaTime < _currentMessage.fadeOutTime)
                 {
                     float f = 1.0f - maxAlpha * (deltaTime / _currentMessage.fadeOutTime);
-                    Alpha = Mathf.Clamp(f, 0, 1);
+                    Alpha = Mathf.Clamp(f, 0, maxAlpha);
                     yield return null;
                 }
                 else
