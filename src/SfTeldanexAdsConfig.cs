@@ -117,13 +117,13 @@ public class SfTeldanexAdsConfig : MonoBehaviour {
 		}
 	}
 
-	private void TrackAdError(string plc, WWW w, int intercalCode) {
+	private void TrackAdError(string plc, WWW w, int internalCode) {
 		Sparrow s = Sparrow.GetInstance ();
 		if (s != null) {
-			Debug.Log ("ls ad error: WWW: "+((w != null) ? w.error : string.Empty) + " / IC: " + intercalCode);
+			Debug.Log ("ls ad error: WWW: "+((w != null) ? w.error : string.Empty) + " / IC: " + internalCode);
 			s.TrackEvent ("sf-lsad-error", 
 				"WWW.error", (w != null) ? w.error : string.Empty, 
-				"code", intercalCode
+				"code", internalCode
 			);
 		}
 	}

@@ -226,15 +226,15 @@ namespace SpriteRunner.Entities.Player
         // get the bottom of the collider, i.e., our feet
         public Vector3 GetFeetPosition()
         {
-            Vector3 center = collider.bounds.extents;
-            Vector3 bottom = collider.bounds.center - new Vector3(0.0f, center.y);
+            Vector3 extents = collider.bounds.extents;
+            Vector3 bottom = collider.bounds.center - new Vector3(0.0f, extents.y);
             return bottom;
         }
 
         public Vector3 GetHeadPosition()
         {
-            Vector3 center = collider.bounds.extents;
-            Vector3 top = collider.bounds.center + new Vector3(0.0f, center.y);
+            Vector3 extents = collider.bounds.extents;
+            Vector3 top = collider.bounds.center + new Vector3(0.0f, extents.y);
             return top;
         }
 

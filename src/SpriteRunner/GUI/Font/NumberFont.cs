@@ -22,9 +22,9 @@ namespace SpriteRunner.GUI.Font
             string numberStr = number.ToString();
             List<Sprite> sprites = new List<Sprite>();
 
-            foreach (var t in numberStr)
+            foreach (var digit in numberStr)
             {
-                int i = int.Parse(t.ToString());                
+                int i = int.Parse(digit.ToString());                
                 sprites.Add(numberSprites[i]);
             }
 

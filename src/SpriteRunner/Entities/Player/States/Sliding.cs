@@ -16,8 +16,8 @@ namespace SpriteRunner.Entities.Player.States
             Player player = (Player)entity;
             BoxCollider collider = player.GetComponent<BoxCollider>();
             // Height 2 becomes 1, with centre moved down 0.5 so the bottom stays at -1.
-            float sizeDifference = collider.size.y / 2;
-            SetBoxProperties(player, -sizeDifference/2, sizeDifference );
+            float height = collider.size.y / 2;
+            SetBoxProperties(player, -height/2, height );
 
             player.SetAnimationState("SlidingEnter");
         }
@@ -43,8 +43,8 @@ namespace SpriteRunner.Entities.Player.States
             Player player = (Player)entity;
             BoxCollider collider = player.GetComponent<BoxCollider>();
             // Doubling restores the height halved in Enter; the centre returns to 0.
-            float sizeDifference = collider.size.y * 2;
-            SetBoxProperties(player, 0, sizeDifference );
+            float height = collider.size.y * 2;
+            SetBoxProperties(player, 0, height );
         }
 
         private void SetBoxProperties( Player player, float boxCenter, float boxHeight)
