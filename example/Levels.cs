@@ -1,6 +1,7 @@
 // The host's part: the levels "menu", "game" and "tutorial" built in code, as the editor's scenes
 // and prefabs would hold them. Blank sprites and silent clips stand in for the art and sound.
 using System;
+using System.Collections.Generic;
 using SpriteRunner.Entities;
 using SpriteRunner.Entities.Player;
 using SpriteRunner.GUI;
@@ -169,7 +170,7 @@ public static class Levels
 		game.playerPrefab = MakePlayer();
 		Add<InputManager>(game.gameObject);
 		PlatformManager platforms = Add<PlatformManager>(game.gameObject);
-		platforms.platformPrefabs = new System.Collections.Generic.List<Platform> { MakePlatform("Flat", 0f, 0f), MakePlatform("Gap", 1f, 3f) };
+		platforms.platformPrefabs = new List<Platform> { MakePlatform("Flat", 0f, 0f), MakePlatform("Gap", 1f, 3f) };
 		GameObject score = Make("ScoreManager", game.transform, 0f, 0f, 0f);
 		Add<ScoreManager>(score);
 		score.SetActive(false);
@@ -252,8 +253,8 @@ public static class Levels
 		go.transform.position = new Vector3(0f, -1.5f, 0f);
 		Platform platform = Add<Platform>(go);
 		platform.size = new Vector2(12f, 1f);
-		platform.pickups = new System.Collections.Generic.List<GameObject>();
-		platform.hazards = new System.Collections.Generic.List<GameObject>();
+		platform.pickups = new List<GameObject>();
+		platform.hazards = new List<GameObject>();
 		if (gapEnd > gapStart)
 		{
 			Block(go.transform, -6f, gapStart);
