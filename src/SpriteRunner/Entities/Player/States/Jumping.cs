@@ -68,8 +68,7 @@ namespace SpriteRunner.Entities.Player.States
 
         public override void Exit(MonoBehaviour entity)
         {
-            Player player = (Player)entity;
-            
+
         }
     }
 }

@@ -40,8 +40,7 @@ namespace SpriteRunner.Entities.Player.States
         
         public override void Exit(MonoBehaviour entity)
         {
-            Player player = (Player)entity;
-            
+
         }
     }
 }
